@@ -192,19 +192,13 @@ namespace Android.Content
         public Net.Uri Data { get; private set; }
         public Type Component { get; }
         public Bundle Extras { get; private set; }
-        public ActivityFlags Flags { get; private set; }
 
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, bool value) => Put(name, value);
         public string GetStringExtra(string name) => Extras?.GetString(name);
         public bool GetBooleanExtra(string name, bool defaultValue) => Extras != null && Extras.Values.TryGetValue(name, out var value) ? (bool)value : defaultValue;
 
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
-
+        public Intent AddFlags(ActivityFlags flags) => this;
         public Intent AddCategory(string category) => this;
 
         public Intent SetData(Net.Uri data)

@@ -66,7 +66,6 @@ namespace Android.Gms.Maps
     public class GoogleMapOptions : Java.Lang.Object
     {
         internal CameraPosition Camera;
-        internal bool RotateGestures = true;
 
         public GoogleMapOptions InvokeCamera(CameraPosition camera)
         {
@@ -74,11 +73,7 @@ namespace Android.Gms.Maps
             return this;
         }
 
-        public GoogleMapOptions InvokeRotateGesturesEnabled(bool enabled)
-        {
-            RotateGestures = enabled;
-            return this;
-        }
+        public GoogleMapOptions InvokeRotateGesturesEnabled(bool enabled) => this;
     }
 
     public class SupportMapFragment : Fragment
