@@ -114,7 +114,7 @@ namespace Android.Views
 
     public class LayoutInflater
     {
-        static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
+        internal static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
         readonly Context context;
         LayoutInflater(Context context) { this.context = context; }
 
@@ -171,7 +171,7 @@ namespace Android.Views
 
     public class MenuInflater
     {
-        static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
+        static readonly XNamespace android = LayoutInflater.android;
 
         public void Inflate(int menuRes, IMenu menu)
         {
