@@ -43,7 +43,8 @@ namespace Android
 
         internal static Type MainLauncher => App.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
 
-        internal static int Id(string kind, string name) => (int)resource.GetNestedType(kind).GetField(name).GetValue(null);
+        /// <summary>The id of a reference such as "@+id/name".</summary>
+        internal static int Id(string reference) => (int)resource.GetNestedType("Id").GetField(reference.Substring(reference.IndexOf('/') + 1)).GetValue(null);
 
         internal static string Name(string kind, int id) => resource.GetNestedType(kind).GetFields().FirstOrDefault(f => (int)f.GetValue(null) == id)?.Name;
 

@@ -138,7 +138,7 @@ namespace Android.Views
             var view = (View)Activator.CreateInstance(type, context);
             string id = (string)element.Attribute(android + "id");
             if (id != null)
-                view.Id = Device.Id("Id", id.Substring(id.IndexOf('/') + 1));
+                view.Id = Device.Id(id);
             string src = (string)element.Attribute(android + "src");
             view.Label = src?.Substring(src.IndexOf('/') + 1);
             if (view is TextView text)
@@ -178,7 +178,7 @@ namespace Android.Views
             foreach (var item in XElement.Load(Device.File("Resources/menu/" + Device.Name("Menu", menuRes) + ".xml")).Elements("item"))
             {
                 string id = (string)item.Attribute(android + "id");
-                ((Menu)menu).Items.Add(new MenuItem(Device.Id("Id", id.Substring(id.IndexOf('/') + 1)), Device.Text((string)item.Attribute(android + "title"))));
+                ((Menu)menu).Items.Add(new MenuItem(Device.Id(id), Device.Text((string)item.Attribute(android + "title"))));
             }
         }
     }
