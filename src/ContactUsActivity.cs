@@ -57,16 +57,17 @@ namespace Lanvetro.LongDistance
             base.OnResume();
 
             // Runs on every resume because the map may not be ready yet in OnCreate; when it is
-            // still null no markers are added.
+            // still null no markers are added, and once it is set up the markers stay.
             SetupMap();
         }
 
         public void SetupMap()
         {
-            if (_map == null)
+            if (_map != null)
             {
-                _map = _mapFragment.Map;
+                return;
             }
+            _map = _mapFragment.Map;
             if (_map == null)
             {
                 return;
@@ -102,7 +103,7 @@ namespace Lanvetro.LongDistance
             {
                 // Parsed once and cached; a malformed file leaves an empty array and no markers.
                 XmlSerializer serializer = new XmlSerializer(typeof(Store[]), new XmlRootAttribute("stores"));
-                XmlReader reader = XmlReader.Create(Assets.Open("stores.xml"));
+                using XmlReader reader = XmlReader.Create(Assets.Open("stores.xml"), new XmlReaderSettings { CloseInput = true });
                 try
                 {
                     stores = (Store[])serializer.Deserialize(reader);

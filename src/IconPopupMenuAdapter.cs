@@ -48,20 +48,20 @@ namespace Lanvetro.LongDistance
 		}
 
         /// <summary>
-        /// Text and icon are set only when a row is inflated. A recycled convertView keeps the text
-        /// and icon from the position it was first built for.
+        /// A row is inflated only when there is no convertView to reuse; text and icon are set for
+        /// the position every time.
         /// </summary>
         public override View GetView (int position, View convertView, ViewGroup parent)
 		{
 			if (convertView == null)
 			{
 				convertView = activity.LayoutInflater.Inflate(Resource.Layout.menuoption, parent, false);
-				TextView text = convertView.FindViewById<TextView>(Resource.Id.menu_text_view);
-				Typeface displayFont = Utils.GetFont(activity);
-				text.Text = activity.GetString(menu_options[position]);
-				text.Typeface = displayFont;
-				convertView.FindViewById<ImageView>(Resource.Id.menu_icon).SetImageResource(menu_icons[position]);
-			}		
+			}
+			TextView text = convertView.FindViewById<TextView>(Resource.Id.menu_text_view);
+			Typeface displayFont = Utils.GetFont(activity);
+			text.Text = activity.GetString(menu_options[position]);
+			text.Typeface = displayFont;
+			convertView.FindViewById<ImageView>(Resource.Id.menu_icon).SetImageResource(menu_icons[position]);
 			return convertView;
 		}
 	}

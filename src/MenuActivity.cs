@@ -67,15 +67,16 @@ namespace Lanvetro.LongDistance
 		}
 
 		/// <summary>
-		/// The hardware menu key always opens the custom pop-up, even when one is already open, and
-		/// returns true so the system menu is not shown.
+		/// The hardware menu key opens the custom pop-up unless one is already open, and returns
+		/// true so the system menu is not shown.
 		/// </summary>
 		public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
 		{
 			//Supress the menu window when the menu key is pressed.
 			if (keyCode == Keycode.Menu)
 			{
-				OpenMenu();
+				if (!menu_open)
+					OpenMenu();
 				return true;
 			}
 

@@ -116,9 +116,9 @@ namespace Lanvetro.LongDistance
             {
                 try
                 {
-                    Stream instream = Android.App.Application.Context.OpenFileInput("DialNumbers.txt");
+                    using Stream instream = Android.App.Application.Context.OpenFileInput("DialNumbers.txt");
                     StringBuilder sb = new StringBuilder();
-                    StreamReader sr = new StreamReader(instream);
+                    using StreamReader sr = new StreamReader(instream);
                     string line;
                     while ((line = sr.ReadLine()) != null)
                     {

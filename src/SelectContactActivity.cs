@@ -19,6 +19,7 @@ namespace Lanvetro.LongDistance
 	public class SelectContactActivity : MenuActivity
 	{
 		private Typeface font;
+		private ICursor mCursor;
 
 		protected override void OnCreate (Bundle savedInstanceState)
 		{
@@ -51,6 +52,15 @@ namespace Lanvetro.LongDistance
 			StartActivity (resultIntent);
 		}
 
+		protected override void OnDestroy ()
+		{
+			if (mCursor != null)
+			{
+				mCursor.Close ();
+			}
+			base.OnDestroy ();
+		}
+
 		private void PopulateContactList_v7()
 		{
 			var uri = ContactsContract.CommonDataKinds.Phone.ContentUri;
@@ -60,6 +70,7 @@ namespace Lanvetro.LongDistance
 				ContactsContract.CommonDataKinds.Phone.InterfaceConsts.DisplayName,
 				ContactsContract.CommonDataKinds.Phone.InterfaceConsts.Number,
 				ContactsContract.CommonDataKinds.Phone.InterfaceConsts.ContactId,
+				ContactsContract.CommonDataKinds.Phone.InterfaceConsts.PhotoId,
 			};
 
 			// Sorted by display name using the device locale's collation.
@@ -86,7 +97,7 @@ namespace Lanvetro.LongDistance
             var sortOrder = string.Format ("{0} COLLATE LOCALIZED ASC", "display_name");
             var loader = new Android.Content.CursorLoader (this, uri, projection, filter, null, sortOrder);
             // LoadInBackground is called directly, so the query runs on the UI thread in OnCreate.
-            ICursor mCursor = (ICursor) loader.LoadInBackground ();
+            mCursor = (ICursor) loader.LoadInBackground ();
 
 			TextView noContacts = FindViewById<TextView>(Resource.Id.contacts_absent);
 			noContacts.Visibility = mCursor.Count == 0 ? ViewStates.Visible : ViewStates.Gone;
@@ -147,11 +158,14 @@ namespace Lanvetro.LongDistance
 		}
 
 		/// <summary>
-		/// Always returns a photo path built from the contact id, even for contacts without a
-		/// photo.
+		/// A photo path built from the contact id, or null for a contact without a photo.
 		/// </summary>
 		public override Android.Net.Uri GetImageUri (ICursor cursor)
 		{
+			if (cursor.GetString (cursor.GetColumnIndexOrThrow (ContactsContract.CommonDataKinds.Phone.InterfaceConsts.PhotoId)) == null)
+			{
+				return null;
+			}
 			long contactId = cursor.GetLong (cursor.GetColumnIndexOrThrow (ContactsContract.CommonDataKinds.Phone.InterfaceConsts.ContactId));
 			Android.Net.Uri contactUri = ContentUris.WithAppendedId (ContactsContract.Contacts.ContentUri, contactId);
 			Android.Net.Uri photostreamUri = Android.Net.Uri.WithAppendedPath (contactUri, ContactsContract.Contacts.Photo.ContentDirectory);

@@ -34,8 +34,7 @@ namespace Lanvetro.LongDistance
             addnewnumber.Typeface = font;
             TextView nonumbers = FindViewById<TextView>(Resource.Id.no_numbers_stored);
             nonumbers.Typeface = font;
-            // The empty-list message is decided once here; deleting the last number later does not
-            // bring it back until the activity is recreated.
+            // The empty-list message; deleting the last number brings it back.
             nonumbers.Visibility = (PhoneNumbers.Count == 0) ? ViewStates.Visible : ViewStates.Gone;
 
             ListView numbers = FindViewById<ListView>(Resource.Id.number_list);
@@ -184,6 +183,7 @@ namespace Lanvetro.LongDistance
                     // removal or the list shows stale rows.
                     PhoneNumbers.RemoveAt(phonelistposition);
                     numbersadapter.NotifyDataSetChanged();
+                    FindViewById<TextView>(Resource.Id.no_numbers_stored).Visibility = (PhoneNumbers.Count == 0) ? ViewStates.Visible : ViewStates.Gone;
                     break;
                 default:
                     break;

@@ -66,6 +66,7 @@ namespace Android.Provider
                     public const string DisplayName = "display_name";
                     public const string Number = "data1";
                     public const string ContactId = "contact_id";
+                    public const string PhotoId = "photo_id";
                 }
             }
         }
@@ -81,6 +82,7 @@ namespace Android.Database
         int GetColumnIndexOrThrow(string columnName);
         string GetString(int columnIndex);
         long GetLong(int columnIndex);
+        void Close();
     }
 
     /// <summary>The rows of a query, read at once.</summary>
@@ -111,6 +113,7 @@ namespace Android.Database
 
         public string GetString(int columnIndex) => rows[position][columnIndex] is DBNull ? null : Convert.ToString(rows[position][columnIndex]);
         public long GetLong(int columnIndex) => Convert.ToInt64(rows[position][columnIndex]);
+        public void Close() => rows.Clear();
 
         public int GetColumnIndexOrThrow(string columnName)
         {
@@ -198,7 +201,7 @@ CREATE TABLE IF NOT EXISTS raw_contacts (_id INTEGER PRIMARY KEY, account_type T
 CREATE TABLE IF NOT EXISTS data (_id INTEGER PRIMARY KEY, raw_contact_id INTEGER REFERENCES raw_contacts, mimetype TEXT, data1 TEXT, data2 TEXT, data3 TEXT);
 CREATE VIEW IF NOT EXISTS phones AS
   SELECT phone._id, phone.raw_contact_id AS contact_id, name.data1 AS display_name, phone.data1, phone.data2, phone.data3,
-         NULL AS photo_thumb_uri, 1 AS has_phone_number
+         NULL AS photo_id, NULL AS photo_thumb_uri, 1 AS has_phone_number
   FROM data phone LEFT JOIN data name ON name.raw_contact_id = phone.raw_contact_id AND name.mimetype = 'vnd.android.cursor.item/name'
   WHERE phone.mimetype = 'vnd.android.cursor.item/phone_v2';";
                 schema.ExecuteNonQuery();

@@ -48,6 +48,9 @@ namespace Lanvetro.LongDistance.Tests
             }
             Device.MenuKey();
             Assert.Equal(5, Screen().Count(l => l.StartsWith("Row")));
+            var adapter = new MenuOptionsAdapter(Device.Top);
+            var recycled = adapter.GetView(1, adapter.GetView(0, null, null), null);
+            Assert.Equal("Recent numbers", recycled.FindViewById<TextView>(Resource.Id.menu_text_view).Text);
         }
 
         [Fact]
@@ -192,6 +195,8 @@ namespace Lanvetro.LongDistance.Tests
         public void MapShowsTheStoresAndIconsOpenTheirAddresses()
         {
             Open<ContactUsActivity>();
+            Open<GettingStartedActivity>();
+            Device.Back();
             Assert.Equal(new[] { "MapView  \"camera 34.049535,-118.274955 zoom 10\"", "MarkerView  \"Downtown at 34.0522,-118.243698\"", "MarkerView  \"Koreatown at 34.061699,-118.300499\"" },
                 Screen().Where(l => l.StartsWith("M")));
             Tap("Koreatown");
