@@ -56,7 +56,7 @@ namespace Lanvetro.LongDistance
 		public void OpenMenu()
 		{
 			menu_open = true;
-			if ((int) Android.OS.Build.VERSION.SdkInt >= 11)
+			if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
 			{
 				MenuPopup_v11();
 			}

@@ -31,7 +31,7 @@ namespace Lanvetro.LongDistance
 			FindViewById<TextView> (Resource.Id.contacts_absent).Typeface = font;
 			// API 11 and above use CursorLoader and the photo thumbnail column. Older versions use
 			// ManagedQuery and the contact photo path.
-			if ((int) Android.OS.Build.VERSION.SdkInt >= 11)
+			if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
 			{
 				PopulateContactList_v11();
 			}

@@ -40,7 +40,7 @@ namespace Lanvetro.LongDistance
             ListView numbers = FindViewById<ListView>(Resource.Id.number_list);
             // ListPopupWindow needs API 11, so older devices fall back to a plain PopupWindow
             // holding a ListView.
-            if((int)Build.VERSION.SdkInt >= 11)
+            if(Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 numbers.ItemClick += NumberItemClick_v11;
             }
@@ -133,7 +133,7 @@ namespace Lanvetro.LongDistance
 
             // Drop-down gravity is only available from API 19; earlier versions shift the popup by
             // the row width minus the popup width to right-align it.
-            if((int)Build.VERSION.SdkInt >= 19)
+            if(Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
             {
                 popup.SetDropDownGravity(GravityFlags.End);
             }

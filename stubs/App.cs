@@ -330,7 +330,7 @@ namespace Android.OS
         }
     }
 
-    public enum BuildVersionCodes { M = 23 }
+    public enum BuildVersionCodes { Honeycomb = 11, Kitkat = 19, M = 23 }
 }
 
 namespace Android.Util
