@@ -77,11 +77,9 @@ namespace Lanvetro.LongDistance
             {
                 // Both address lines travel in the snippet joined by '*' and are split again in
                 // GetInfoContents, so an address containing '*' splits in the wrong place.
-                string tmpsnip = store.Address1 + "*" + store.Address2;
-
                 MarkerOptions marker = new MarkerOptions()
                     .SetPosition(new LatLng(store.Latitude, store.Longitude))
-                    .SetSnippet(tmpsnip)
+                    .SetSnippet(store.Address1 + "*" + store.Address2)
                     .SetTitle(store.Name);
 
                 _map.AddMarker(marker);
@@ -132,14 +130,13 @@ namespace Lanvetro.LongDistance
             Typeface font = Utils.GetFont(this);
             tvTitle.SetTypeface(font, TypefaceStyle.Bold);
 
-            char[] tmp = {'*'};
             // At most two parts, so a '*' inside the second line stays in it.
-            String[] tmpaddr = marker.Snippet.Split(tmp, 2);
+            String[] addressLines = marker.Snippet.Split(new[] {'*'}, 2);
             TextView tvAddr1 = popup.FindViewById<TextView>(Resource.Id.branch_address1);
-            tvAddr1.Text = tmpaddr[0];
+            tvAddr1.Text = addressLines[0];
             tvAddr1.Typeface = font;
             TextView tvAddr2 = popup.FindViewById<TextView>(Resource.Id.branch_address2);
-            tvAddr2.Text = tmpaddr[1];
+            tvAddr2.Text = addressLines[1];
             tvAddr2.Typeface = font;
 
             return popup;

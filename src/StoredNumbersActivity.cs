@@ -165,14 +165,14 @@ namespace Lanvetro.LongDistance
                     new Android.App.AlertDialog.Builder(this)
                         .SetMessage(Resource.String.enter_contact_name)
                         .SetView(newNameEditText)
-                        .SetPositiveButton(Resource.String.ok, delegate(object o, DialogClickEventArgs EventArgs)
+                        .SetPositiveButton(Resource.String.ok, delegate(object o, DialogClickEventArgs e)
                         {
                             // The name is read when OK is pressed, not when the dialog opens; an
                             // empty name is passed on as is.
                             AddNewContact(newNameEditText.Text, PhoneNumbers.Get(phonelistposition));
                             MakeToast(Resource.String.new_contact_created);
                         })
-                        .SetNegativeButton(Resource.String.cancel, delegate(object o, DialogClickEventArgs EventArgs)
+                        .SetNegativeButton(Resource.String.cancel, delegate(object o, DialogClickEventArgs e)
                         {
 
                         }).Show();
